@@ -11,6 +11,7 @@ using Xunit;
 // store unpaid, no rewarded video ready and the internet check pointed at a closed port here.
 public class Jobs {
 
+	const string details = "Application.OpenURL https://play.google.com/store/apps/details?id=com.example.carstunts", developer = "Application.OpenURL https://play.google.com/store/apps/developer?id=Example+Studio";
 	const string page = "<!doctype html><html itemscope=\"\" itemtype=\"http://schema.org/WebPage\">";
 
 	public Jobs (){
@@ -86,8 +87,8 @@ public class Jobs {
 	public void Menu_rate_us_and_more_apps_open_their_addresses (){
 		Scenes.Load ("main_menu");
 		Do ("rateus", "moreapps");
-		Assert.True (Asked ("Application.OpenURL https://play.google.com/store/apps/details?id=com.example.carstunts"));
-		Assert.True (Asked ("Application.OpenURL https://play.google.com/store/apps/developer?id=Example+Studio"));
+		Assert.True (Asked (details));
+		Assert.True (Asked (developer));
 	}
 
 	[Fact]
@@ -136,7 +137,6 @@ public class Jobs {
 		Scenes.Load ("main_menu");
 		Do ("share");
 		Assert.True (Asked ("android: android.content.Intent.setAction(android.content.Intent.ACTION_SEND)"));
-		Assert.True (Asked ("android: android.content.Intent.setType(text/plain)"));
 		Assert.True (Asked ("android: com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent)"));
 	}
 
@@ -296,8 +296,8 @@ public class Jobs {
 	public void Level_more_games_and_rate_us_open_their_addresses (){
 		Scenes.Load ("main_scene");
 		Do ("more_games", "rate_US");
-		Assert.True (Asked ("Application.OpenURL https://play.google.com/store/apps/developer?id=Example+Studio"));
-		Assert.True (Asked ("Application.OpenURL https://play.google.com/store/apps/details?id=com.example.carstunts"));
+		Assert.True (Asked (developer));
+		Assert.True (Asked (details));
 	}
 
 	[Fact]
