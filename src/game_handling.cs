@@ -83,10 +83,10 @@ public class game_handling : MonoBehaviour {
 	void LateUpdate(){
 
 		// Runs after Update, so the "0" replaces the formatted text. It repeats on every frame
-		// while the time stays at or below zero.
+		// while the time stays at or below zero; failed() runs once, as it stops the countdown.
 		if (level_setting.missiontime <= 0 ) {
 			timer.text = "0";
-			failed ();
+			if (time_run) failed ();
 
 			if (PlayerPrefs.GetInt ("purchaseallcars") == 1) {
 				unlock_all_cars_failed_canvas.SetActive (false);

@@ -188,8 +188,9 @@ public class Jobs {
 		Assert.Equal ("0", Text ("timer"));
 		Assert.True (On ("unlock_all_cars_failed_canvas"));
 		PlayerPrefs.SetInt ("purchaseallcars", 1);
-		Do ("wait 0");
+		Do ("wait 1");
 		Assert.False (On ("unlock_all_cars_failed_canvas"));
+		Assert.Equal (1, Engine.asked.Count (a => a == "ad: admob interstitial"));
 	}
 
 	[Fact]
