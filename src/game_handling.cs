@@ -301,6 +301,7 @@ public class game_handling : MonoBehaviour {
 	{
 		string html = string.Empty;
 		HttpWebRequest req = (HttpWebRequest)WebRequest.Create(resource);
+		req.Timeout = req.ReadWriteTimeout = 5000;
 		try {
 			using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
 			{

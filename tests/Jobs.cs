@@ -32,11 +32,13 @@ public class Jobs {
 		foreach (var line in lines) Scenes.Do (line);
 	}
 
-	// Answers each request through the proxy, as the address that the internet check asks would.
+	// Answers each request through the proxy, as the address that the internet check asks would;
+	// with no page, never.
 	static void Serve (string html){
 		var server = new TcpListener (IPAddress.Loopback, 0);
 		server.Start ();
 		WebRequest.DefaultWebProxy = new WebProxy ("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+		if (html == null) return;
 		Task.Run (() => {
 			for (;;) {
 				using var client = server.AcceptTcpClient ();
@@ -205,6 +207,10 @@ public class Jobs {
 		Assert.False (Greyed ("ResetButton"));
 		Assert.True (Greyed ("SurviveVideoButton"));
 		Assert.False (O ("SurviveVideoButton").GetComponent<Animator> ().enabled);
+		Serve (null);
+		var clock = System.Diagnostics.Stopwatch.StartNew ();
+		Scenes.Load ("main_scene");
+		Assert.True (clock.Elapsed.TotalSeconds < 10 && Greyed ("ResetButton"));
 	}
 
 	[Fact]
