@@ -16,21 +16,21 @@ public class handler : MonoBehaviour {
 	public GameObject no_ads_btn;
 
 	public bool vloume = true;
-	public bool galnonex = true;
+	public bool loading = true;
 	/// <summary>
 	/// The bar starts empty and is filled elsewhere. Update hides it once the fill is full.
 	/// </summary>
 	void Start () {
 		Time.timeScale = 1; 
 		bar.GetComponent<Image> ().fillAmount = 0; // set it =0 to reer it as empty
-		galnonex = true;
+		loading = true;
 	}
 		
 	void Update () {
 		total_scor.text = PlayerPrefs.GetInt ("Score").ToString ();
-		// Compares for exactly 1.0. galnonex makes the hide run only once.
-		if (galnonex && bar.GetComponent<Image> ().fillAmount == 1.0f) { //if bar is full
-			galnonex = false;
+		// Compares for exactly 1.0. loading makes the hide run only once.
+		if (loading && bar.GetComponent<Image> ().fillAmount == 1.0f) { //if bar is full
+			loading = false;
 			BG.SetActive (false);
 			bar.SetActive (false);
 		}
