@@ -305,8 +305,7 @@ public class game_handling : MonoBehaviour {
 		try {
 			using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
 			{
-				bool isSuccess = (int)resp.StatusCode < 299 && (int)resp.StatusCode >= 200;
-				if (isSuccess)
+				if ((int)resp.StatusCode < 299 && (int)resp.StatusCode >= 200)
 				{
 					using (StreamReader reader = new StreamReader(resp.GetResponseStream()))
 					{
